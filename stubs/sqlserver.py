@@ -39,7 +39,8 @@ class Handler(socketserver.StreamRequestHandler):
             elif h[0] == 1: r = run(data[unpack('<I', data[:4])[0]:].decode('utf-16le'))
             else: continue
             for i in range(0, len(r), 4088):
-                self.wfile.write(P('>BBHHBB', 4, i + 4088 >= len(r), len(r[i:i + 4088]) + 8, 0, 1, 0) + r[i:i + 4088])
+                chunk = r[i:i + 4088]
+                self.wfile.write(P('>BBHHBB', 4, i + 4088 >= len(r), len(chunk) + 8, 0, 1, 0) + chunk)
 class Server(socketserver.ThreadingTCPServer): daemon_threads = allow_reuse_address = True
 server = Server(('127.0.0.1', int(sys.argv[1])), Handler)
 print(server.server_address[1], flush=True)
