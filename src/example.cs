@@ -46,6 +46,8 @@ namespace ExampleDll {
                 boolReturn = false;
                 
             }finally{
+                // Close the file if writing failed after it was opened; a second failure is dropped.
+                if (sw != null) try { sw.Close(); } catch (Exception) { }
                 sw = null;
             }
             
