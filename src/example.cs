@@ -39,7 +39,7 @@ namespace ExampleDll {
                 sw.Close();
                 sw = null;
 
-            }catch(Exception exception){
+            }catch(Exception){
 
                 // Any failure, such as opening, the query helper, or writing, ends here. The
                 // caller sees only false and gets no exception.
